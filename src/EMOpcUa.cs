@@ -176,10 +176,8 @@ namespace EM.OpcuaServer
                 case "Double":
                 case "Double[]":
                     return BuiltInType.Double;
-                // The key is spelled "Folat", so a type name spelled "Float" falls through to the
-                // default.
-                case "Folat":
-                case "Folat[]":
+                case "Float":
+                case "Float[]":
                     return BuiltInType.Float;
 
                 // These custom types are carried as strings.
