@@ -149,8 +149,7 @@ namespace EM.OpcuaServer
                 // The whole property value goes onto the node as one JSON string. For example,
                 // hmiStatus becomes a single object text and alarmInfo becomes an array text, "[]"
                 // when empty.
-                var temp = JsonConvert.SerializeObject(typeof(OpcuaReadData).GetProperty(item.Key).GetValue(opcuaReadData));
-                readVariableStateList[item.Key].Value = temp;
+                readVariableStateList[item.Key].Value = JsonConvert.SerializeObject(typeof(OpcuaReadData).GetProperty(item.Key).GetValue(opcuaReadData));
                 // This reports the new value to subscribed clients. serverSystemContext must be
                 // set before the first update.
                 readVariableStateList[item.Key].ClearChangeMasks(serverSystemContext, false);
